@@ -53,8 +53,7 @@ namespace Qualero.LineGene.Communications
 
         private static string ReadString(PacketDeserializer pd)
         {
-            // The length is read as a signed Int16, while it is written as a UInt16.
-            Int16 length = pd.ReadInt16();
+            UInt16 length = pd.ReadUInt16();
             if (length == 0)
             {
                 return string.Empty;

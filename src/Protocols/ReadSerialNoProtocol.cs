@@ -26,7 +26,7 @@ namespace Qualero.LineGene.Communications.Protocols
             // Only 7- or 10-byte bodies are accepted, matching the two serial lengths that the set
             // command allows.
             if (response.Body.Length != 7 && response.Body.Length != 10)
-                throw new CommWrongResponseException(String.Format("Data length is incorrect. expected:{0}, actual:{1}", response.Body.Length, response.Body.Length));
+                throw new CommWrongResponseException(String.Format("Data length is incorrect. expected:{0}, actual:{1}", "7 or 10", response.Body.Length));
             PacketDeserializer pd = new PacketDeserializer(response.Body);
             // Substring(1) drops the prefix byte, so a body of "0123456" yields "123456".
             SerialNo = pd.ReadString(response.Body.Length).Substring(1);
