@@ -37,6 +37,29 @@ namespace Qualero.LineGene.Communications.Tests
         }
 
         [Fact]
+        public void ReceivedPacketsAreKeptOrTakenAndOldOnesDropped()
+        {
+            ILogger logger = LogManager.GetCurrentClassLogger();
+            DataReceiver receiver = new DataReceiver(logger, new PacketDecoder(logger, 2));
+            PacketEncoder encoder = new PacketEncoder(2);
+            for (int id = 0; id < 12; id++)
+            {
+                if (id == 11)
+                {
+                    Assert.Single(receiver.ReadReceivedPackets(x => x.Command == 'a', true));
+                    Assert.Single(receiver.ReadReceivedPackets(x => x.Command == 'a', true));
+                }
+                foreach (byte b in encoder.Encode(new Packet(id == 0 ? 'a' : 'b', new byte[] { (byte)id })))
+                    receiver.Write(new byte[] { b });
+            }
+
+            Assert.Empty(receiver.ReadReceivedPackets(x => x.Command == 'a'));
+            Assert.Equal(11, receiver.ReadReceivedPackets(x => x.Command == 'b').Count);
+            Assert.Empty(receiver.ReadReceivedPackets(x => true));
+            Assert.Equal(12, receiver.ReceivedPacketCount);
+        }
+
+        [Fact]
         public void UpperPacketAndNumbersRoundTrip()
         {
             PacketSerializer serializer = new PacketSerializer();
