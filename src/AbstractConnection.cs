@@ -65,7 +65,8 @@ namespace Qualero.LineGene.Communications
             // While another caller is waiting for a reply, senders of other commands spin here so
             // they cannot interleave with that exchange. Packets with the same command pass
             // through.
-            while (_needReplySendingPacket != null && _needReplySendingPacket.Command != packet.Command)
+            Packet pending;
+            while ((pending = _needReplySendingPacket) != null && pending.Command != packet.Command)
             {// 当有人需要收回包时，优先他
                 Thread.Sleep(10);
             }
@@ -97,10 +98,9 @@ namespace Qualero.LineGene.Communications
         /// </summary>
         public Packet SendThenWaitReply(Packet packet, int maxSendTimes = -1)
         {
-            while (_needReplySendingPacket != null) Thread.Sleep(10);
+            while (Interlocked.CompareExchange(ref _needReplySendingPacket, packet, null) != null) Thread.Sleep(10);
             try
             {
-                _needReplySendingPacket = packet;
                 // Stale replies with this command are dropped first, so an earlier reply is not
                 // taken as the answer to this send.
                 Receiver.RemovePackets(x => x.Command == packet.Command); // 先把原来存在收到的包，全部移除掉

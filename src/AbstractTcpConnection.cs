@@ -67,6 +67,11 @@ namespace Qualero.LineGene.Communications
                     // holds data from an earlier read.
                     Receiver.Write(_recvBuffer.Take(x).ToArray());
                 }
+                else
+                {
+                    // Zero bytes means the peer closed the link, so this side closes too.
+                    _tcpClient.Close();
+                }
             }
             catch (SocketException ex)
             {

@@ -42,6 +42,7 @@ namespace Qualero.LineGene.Communications
             lock (_receivedBytes)
             {
                 _receivedBytes.Clear();
+                _dataLength = 0;
             }
         }
 
@@ -103,10 +104,10 @@ namespace Qualero.LineGene.Communications
                 // bytes, which is _dataLength + DataLengthByteCount + 6.
                 if (_dataLength > 0 && _receivedBytes.Count >= _dataLength + this.DataLengthByteCount + 6)
                 {
-                    // Only one frame is decoded per Write call. Frames left in the buffer wait for
-                    // the next incoming bytes.
+                    // Frames left in the buffer are decoded at once by writing nothing more.
                     ReceivedBytesToReceivedPacket();
                     _dataLength = 0;
+                    Write(new byte[0]);
                 }
             }
         }

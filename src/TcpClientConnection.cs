@@ -65,7 +65,16 @@ namespace Qualero.LineGene.Communications
             // The address must be a literal IP; IPAddress.Parse does not resolve host names.
             _ipEndPoint = new IPEndPoint(IPAddress.Parse(address.Address), RemotePort);
             TcpClient client = CreateTcpClient();
-            client.Connect(_ipEndPoint);
+            try
+            {
+                client.Connect(_ipEndPoint);
+            }
+            catch
+            {
+                // A client that failed to connect is never bound, so it is released here.
+                client.Close();
+                throw;
+            }
             BindClient(client);
         }
 

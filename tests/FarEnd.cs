@@ -143,6 +143,14 @@ namespace Qualero.LineGene.Communications.Tests
             get { lock (_requests) return _requests.Count; }
         }
 
+        /// <summary>
+        /// Closes the far end's side of the link while the library's side is still open.
+        /// </summary>
+        public void HangUp()
+        {
+            _stream.Close();
+        }
+
         public void Dispose()
         {
             this.Connection.Close();

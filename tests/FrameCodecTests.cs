@@ -34,6 +34,13 @@ namespace Qualero.LineGene.Communications.Tests
             Assert.Equal(first.Body, packets[0].Body);
             Assert.Equal(second.Body, packets[1].Body);
             if (lengthDigits == 2) Assert.Equal(encoder.Encode(first), first.Serialize());
+
+            receiver.Write(encoder.Encode(first).Concat(encoder.Encode(second)).ToArray());
+            Assert.Equal(2, receiver.ReadReceivedPackets(x => true).Count);
+            receiver.Write(encoder.Encode(second).Take(6).ToArray());
+            receiver.Clear();
+            receiver.Write(encoder.Encode(first));
+            Assert.Equal(first.Body, receiver.ReadReceivedPacket('g').Body);
         }
 
         [Fact]

@@ -121,6 +121,16 @@ namespace Qualero.LineGene.Communications.Tests
                 far.Connection.Close();
                 Assert.False(far.Connection.IsOpen);
             }
+
+            using (FarEnd far = FarEnd.Tcp())
+            {
+                int changes = 0;
+                ((TcpClientConnection)far.Connection).StateChanged += delegate { Interlocked.Increment(ref changes); };
+                far.HangUp();
+                for (int i = 0; i < 100 && changes == 0; i++) Thread.Sleep(20);
+                Assert.False(far.Connection.IsOpen);
+                Assert.Equal(1, changes);
+            }
         }
     }
 }
