@@ -34,7 +34,7 @@ namespace Qualero.LineGene.Communications
                 if (packetreply.Body.Count() == 0)
                     ExperQueryResult = null;
                 else
-                    ExperQueryResult = SerializationHelper.Deserialize<List<ExperFileInfo>>(packetreply.Body.ToArray());
+                    ExperQueryResult = SerializationHelper.Deserialize<List<ExperFileInfo>>(packetreply.Body);
             }
             else Connection.Send(packet);
         }

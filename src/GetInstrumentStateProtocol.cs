@@ -19,14 +19,10 @@ namespace Qualero.LineGene.Communications
         protected override void ExecuteLogic()
         {
             Packet requestPacket = this.CreatePacket("");
-      
-            Packet reply = null;
-           
-                reply = this.Connection.SendThenWaitReply(requestPacket, 0);
-           
 
-             this.Falt = SerializationHelper.Deserialize<InstrumentFaltType>(reply.Body);
+            Packet reply = this.Connection.SendThenWaitReply(requestPacket, 0);
 
+            this.Falt = SerializationHelper.Deserialize<InstrumentFaltType>(reply.Body);
         }
     }
 }

@@ -17,8 +17,7 @@ namespace Qualero.LineGene.Communications
         {
             Packet packet = CreatePacket("");
 
-            Packet packetreply = null;
-            packetreply = Connection.SendThenWaitReply(packet);
+            Packet packetreply = Connection.SendThenWaitReply(packet);
             //没有正在运行的实验
             if (packetreply.Body.Length <= 1)
             {

@@ -121,9 +121,9 @@ namespace Qualero.LineGene.Communications
             info.Channel = deserializer.ReadByte();
             info.Temp = deserializer.ReadUInt16() / 10.0;
             // Each well gets 11 slots. The loops fill up to AppConsts.RawFlrCount of them.
-            info.Flrs = new ushort[(int)instFeature.PlateType.WellCount][];
+            info.Flrs = new ushort[instFeature.PlateType.WellCount][];
 
-            for (int i = 0; i < (int)instFeature.PlateType.WellCount; i++)
+            for (int i = 0; i < instFeature.PlateType.WellCount; i++)
             {
                 info.Flrs[i] = new ushort[11];
                 // Version 4 96-well devices send only 3 values per well. The remaining slots are

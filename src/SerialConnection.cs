@@ -116,7 +116,7 @@ namespace Qualero.LineGene.Communications
             _serialPort.BaseStream.Flush();
         }
 
-        public override Commons.Log.ILogger GetLogger()
+        public override ILogger GetLogger()
         {
             return logger;
         }

@@ -51,7 +51,7 @@ namespace Qualero.LineGene.Communications
         }
 
 
-        public override Commons.Log.ILogger GetLogger()
+        public override ILogger GetLogger()
         {
             return logger;
         }

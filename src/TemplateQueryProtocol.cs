@@ -36,7 +36,7 @@ namespace Qualero.LineGene.Communications
                 if (replyPacket.Body.Count() == 0)
                     this.TemplateQueryResult = null;
                 else
-                    this.TemplateQueryResult = SerializationHelper.Deserialize<List<TemplateInfo>>(replyPacket.Body.ToArray());
+                    this.TemplateQueryResult = SerializationHelper.Deserialize<List<TemplateInfo>>(replyPacket.Body);
             }
             else
             {

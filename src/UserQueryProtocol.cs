@@ -27,7 +27,7 @@ namespace Qualero.LineGene.Communications
             if (WaitReply)
             {
                 packetreply = Connection.SendThenWaitReply(packet);
-                UserQueryResult = SerializationHelper.Deserialize<List<UserInfo>>(packetreply.Body.ToArray());
+                UserQueryResult = SerializationHelper.Deserialize<List<UserInfo>>(packetreply.Body);
             }
             else Connection.Send(packet);
         }

@@ -32,7 +32,7 @@ namespace Qualero.LineGene.Communications.Protocols
 
         private Packet CreateRequestPacket()
         {
-            byte roundChannel = (byte)0;
+            byte roundChannel = 0;
             // Flags 0 to 3 become bits 0 to 3 of the first byte; for example flags 0 and 2 set
             // give 0x05.
             for (int i = 0; i < 4; i++)
@@ -41,7 +41,7 @@ namespace Qualero.LineGene.Communications.Protocols
                     roundChannel = (byte)(roundChannel ^ (1 << i));
             }
 
-            byte middleChannel = (byte)0;
+            byte middleChannel = 0;
             // Flags 4 to 7 map to bits 0 to 3 of the second byte in the same way.
             for (int i = 0; i < 4; i++)
             {

@@ -27,7 +27,7 @@ namespace Qualero.LineGene.Communications.Protocols
         {
             // BitConverter on a char yields two bytes, so the subcommand occupies two bytes before
             // the serialised payload.
-            Packet request = CreatePacket(System.BitConverter.GetBytes('b').Concat(SerializationHelper.Serialize<ChangePasswordSet>(ChangePassowdSet)).ToArray());
+            Packet request = CreatePacket(BitConverter.GetBytes('b').Concat(SerializationHelper.Serialize<ChangePasswordSet>(ChangePassowdSet)).ToArray());
             Packet response = null;
             // Result is filled only when a reply is awaited; otherwise it keeps its previous
             // value.

@@ -21,10 +21,9 @@ namespace Qualero.LineGene.Communications.Protocols
         protected override void ExecuteLogic()
         {
             Packet request = CreatePacket("");
-            Packet response = null;
             if (WaitReply)
             {
-                response = Connection.SendThenWaitReply(request);
+                Connection.SendThenWaitReply(request);
             }
             else
             {

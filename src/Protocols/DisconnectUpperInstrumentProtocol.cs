@@ -22,8 +22,7 @@ namespace Qualero.LineGene.Communications.Protocols
 
         protected override void ExecuteLogic()
         {
-            Packet request;
-            request = CreatePacket("0");
+            Packet request = CreatePacket("0");
             Connection.Send(request);
         }
     }

@@ -23,7 +23,7 @@ namespace Qualero.LineGene.Communications.Protocols
             ValidatePacket(response, 4);
             // The bytes are hundreds of days, days, hours and minutes; {1, 2, 3, 4} gives
             // ((100+2)*24+3)*60+4 = 147,064 minutes.
-            RunMinutes = ((response.Body[0] * 100 + (int)response.Body[1]) * 24 + response.Body[2]) * 60 + response.Body[3];
+            RunMinutes = ((response.Body[0] * 100 + response.Body[1]) * 24 + response.Body[2]) * 60 + response.Body[3];
         }
     }
 }

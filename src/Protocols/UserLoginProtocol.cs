@@ -30,7 +30,7 @@ namespace Qualero.LineGene.Communications.Protocols
         {
             // The layout is a 2-byte char code, then the Int32 plate type, then the serialised
             // UserInfo.
-            Packet request = CreatePacket(System.BitConverter.GetBytes('a').Concat(System.BitConverter.GetBytes(PlateType)).Concat(SerializationHelper.Serialize<UserInfo>(User)).ToArray());
+            Packet request = CreatePacket(BitConverter.GetBytes('a').Concat(BitConverter.GetBytes(PlateType)).Concat(SerializationHelper.Serialize<UserInfo>(User)).ToArray());
             Packet response = null;
             if (WaitReply)
             {

@@ -20,11 +20,10 @@ namespace Qualero.LineGene.Communications.Protocols
 
         protected override void ExecuteLogic()
         {
-            Packet request = CreatePacket(System.BitConverter.GetBytes('g'));
-            Packet response = null;
+            Packet request = CreatePacket(BitConverter.GetBytes('g'));
             if (WaitReply)
             {
-                response = Connection.SendThenWaitReply(request);
+                Connection.SendThenWaitReply(request);
             }
             else
             {
