@@ -1,3 +1,5 @@
+using Qualero.LineGene.Models;
+
 namespace Qualero.LineGene.Communications
 {
     /// <summary>
@@ -16,13 +18,13 @@ namespace Qualero.LineGene.Communications
             PacketSerializer serializer = new PacketSerializer();
 
             serializer.WriteString("{|", 2);
-            if (this.DataLengthByteCount == 4)
+            if (this.DataLengthByteCount == Constants.ByteLengthOfInt32)
             {
                 // A 4-byte length is written as base-100 digits, so a 1-byte body gives length 2,
                 // written as 0 0 0 2.
                 serializer.WriteUInt32((uint)(packet.Body.Length + 1));
             }
-            else if (this.DataLengthByteCount == 2)
+            else if (this.DataLengthByteCount == Constants.ByteLengthOfInt16)
             {
                 serializer.WriteUInt16((ushort)(packet.Body.Length + 1));
             }

@@ -28,7 +28,7 @@ namespace Qualero.LineGene.Communications
             _serialPort.DataReceived += _serialPort_DataReceived;
 
             this.Receiver = CreateDataReceiver();
-            this.Encoder = new PacketEncoder(2);
+            this.Encoder = new PacketEncoder(Constants.ByteLengthOfInt16);
         }
 
         public int ReadTimeoutMillseconds
