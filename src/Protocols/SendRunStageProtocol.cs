@@ -136,20 +136,20 @@ namespace Qualero.LineGene.Communications.Protocols
                     else
                     {
                         // StepTemp×10 is truncated to a byte, so values above 25.5 wrap around.
-                        var steptemp1 = this.RunStage.Steps.Select(x => (byte)((x.StepTemp ?? 0) * 10)).ToArray();
-                        serializer.WriteBytes(steptemp1, maxStepCount, 0);
+                        var stepTemps = this.RunStage.Steps.Select(x => (byte)((x.StepTemp ?? 0) * 10)).ToArray();
+                        serializer.WriteBytes(stepTemps, maxStepCount, 0);
                     }
                 }
                 else
                 {
-                    var steptemp1 = this.RunStage.Steps.Select(x => (byte)((x.StepTemp ?? 0) * 10)).ToArray();
-                    serializer.WriteBytes(steptemp1, maxStepCount, 0);
+                    var stepTemps = this.RunStage.Steps.Select(x => (byte)((x.StepTemp ?? 0) * 10)).ToArray();
+                    serializer.WriteBytes(stepTemps, maxStepCount, 0);
                 }
             }
             else
             {
-               var steptemp1 = this.RunStage.Steps.Select(x => (byte)((x.StepTemp ?? 0) * 10)).ToArray();
-               serializer.WriteBytes(steptemp1, maxStepCount, 0);
+               var stepTemps = this.RunStage.Steps.Select(x => (byte)((x.StepTemp ?? 0) * 10)).ToArray();
+               serializer.WriteBytes(stepTemps, maxStepCount, 0);
             }
 
 
@@ -213,28 +213,26 @@ namespace Qualero.LineGene.Communications.Protocols
                         serializer.WriteInt8(0);
                         serializer.WriteInt8(0);
                         serializer.WriteInt8(0);
-                         
+
                         if(this.Connection.InstFeature.Version == 4)
                         {
-                        serializer.WriteInt8(0);
-                        serializer.WriteInt8(0);
+                            serializer.WriteInt8(0);
+                            serializer.WriteInt8(0);
                         }
                     }
                 }
 
                 //write the rest steps offset 0.
                 for (int i = this.RunStage.Steps.Count; i < maxStepCount; i++)
-                {             
-                     serializer.WriteInt8(0);
-                     serializer.WriteInt8(0);
-                     serializer.WriteInt8(0);
-                if(this.Connection.InstFeature.Version == 4)
                 {
                     serializer.WriteInt8(0);
                     serializer.WriteInt8(0);
-                }
-                
-               
+                    serializer.WriteInt8(0);
+                    if(this.Connection.InstFeature.Version == 4)
+                    {
+                        serializer.WriteInt8(0);
+                        serializer.WriteInt8(0);
+                    }
                 }
             }
 
