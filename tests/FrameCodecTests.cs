@@ -7,7 +7,7 @@ using Xunit;
 namespace Qualero.LineGene.Communications.Tests
 {
     /// <summary>
-    /// Job 1: packets to wire frames and back.
+    /// Packets to wire frames and back.
     /// </summary>
     public class FrameCodecTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 namespace Qualero.LineGene.Communications.Tests
 {
     /// <summary>
-    /// Jobs 9 to 13 on the TCP link: users, permissions, experiments, templates and instruments.
+    /// The host service on the TCP link: users, permissions, experiments, templates and instruments.
     /// The far end answers an Int32 result with the code of the sub-command it was sent.
     /// </summary>
     public class HostServiceTests

@@ -8,7 +8,7 @@ using Xunit;
 namespace Qualero.LineGene.Communications.Tests
 {
     /// <summary>
-    /// Jobs 5 to 8 on the serial link: running, live data, settings and calibration.
+    /// The instrument on the serial link: running, live data, settings and calibration.
     /// </summary>
     public class InstrumentTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 namespace Qualero.LineGene.Communications.Tests
 {
     /// <summary>
-    /// Jobs 2 to 4: request and reply on a link, the serial and the TCP connection.
+    /// Request and reply on a link, the serial and the TCP connection.
     /// </summary>
     public class LinkTests
     {
